@@ -1,0 +1,12 @@
+public enum GameState
+{
+	Playing,
+	Won
+}
+
+public enum MobileControlType
+{
+    Swipe,
+    Buttons,
+    Joystick
+}
