@@ -14,6 +14,7 @@ public class GameWon : MonoBehaviour
     {
         StartCoroutine(AnimateScore());
         SetTime();
+        SetCheating();
         StartCoroutine(SetStars());
     }
 

@@ -45,6 +45,7 @@ public class LevelCreator : MonoBehaviour
         FulfillLevel();
         AddAllCoords();
         level.CountAverageSeconds();
+        System.IO.File.WriteAllText(Application.dataPath + "/Levels/" + levelName + ".json", JsonUtility.ToJson(level));
         Debug.Log(levelName + " saved");
     }
 

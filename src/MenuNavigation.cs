@@ -122,7 +122,7 @@ public class MenuNavigation : MonoBehaviour
 
     public void BackToMenuAccept()
     {
-        if (FieldCeller.fieldInstance.gameplayVars.gameState == GameState.ENTER)
+        if (FieldCeller.fieldInstance.gameplayVars.gameState == GameState.Playing)
         {
             PlayerData.instance.ressurectionBuffsAmount = FieldCeller.fieldInstance.gameplayVars.startingRessurections;
             PlayerData.instance.teleportBuffsAmount = FieldCeller.fieldInstance.gameplayVars.startingTPs;

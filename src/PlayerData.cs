@@ -11,6 +11,9 @@ using UnityEngine;
 public class PlayerData : MonoBehaviour
 {
     public static PlayerData instance;
+    public const int RESSURECTION_PRICE = 5;
+    public const int TP_PRICE = 15;
+    public const int CELL_REMOVE_PRICE = 10;
     public bool firstLaunch = true;
     bool userSignedIn = false;
     ISavedGameMetadata currentGame;

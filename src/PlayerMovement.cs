@@ -233,7 +233,7 @@ public class PlayerMovement: Movement {
 	}
 
 	private void GetInput(){
-		if (GameManager.instance.mobileControl == MobileControlType.Swipes) {
+		if (GameManager.instance.mobileControl == MobileControlType.Swipe) {
 			if (Input.touchCount > 0) {
 				Touch myTouch = Input.touches [0];
 				if(tonguePressed){
