@@ -33,6 +33,8 @@ public static partial class Host
         Engine.Reset();
         AppodealAds.Unity.Api.Appodeal.Reset();
         dragging = false;
+        Screen.width = 720;
+        Screen.height = 1280;
         Directory.CreateDirectory(dataFolder);
         Application.persistentDataPath = Path.GetFullPath(dataFolder);
         Application.dataPath = AppContext.BaseDirectory;
@@ -71,7 +73,12 @@ public static partial class Host
                 case "quit": Application.Quit(); return "";
                 default: return "unknown command: " + w[0];
             }
+            string scene = SceneManager.GetActiveScene().name;
             Engine.Frame();
+            if (scene != SceneManager.GetActiveScene().name)
+            {
+                Engine.Frame();
+            }
             return "";
         }
         catch (Exception e)
@@ -294,7 +301,7 @@ public static partial class Host
         Rigidbody2D body = go.GetComponent<Rigidbody2D>();
         if (text)
         {
-            return go.name + ": " + text.text.Replace("\n", " / ") + (text.canvasAlpha <= 0 ? " (faded)" : "");
+            return go.name + ": " + string.Join(" / ", text.text.Split('\n').TakeLast(3)) + (text.canvasAlpha <= 0 ? " (faded)" : "");
         }
         if (go.GetComponent<Slider>())
         {
