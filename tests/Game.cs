@@ -1,13 +1,24 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Boots the game through the start program on a fresh data folder.
+// Boots the game through the start program on a fresh data folder, and plays levels drawn as maps.
 static class Game
 {
+    static readonly Dictionary<char, string> Lists = new Dictionary<char, string>
+    {
+        { 'o', "dropCoordList" }, { '*', "gemCoordList" }, { 'c', "cloudCoordList" }, { 't', "thunderCloudCoordList" },
+        { '#', "blockCoordList" }, { 'i', "iceCoordList" }, { 's', "starsCoordList" }, { '>', "leftToRightPipeCoordList" },
+        { 'v', "topToBottomPipeCoordList" }, { '<', "rightToLeftPipeCoordList" }, { '^', "bottomToTopPipeCoordList" },
+        { '-', "horizontalPipeCoordList" }, { '|', "verticalPipeCoordList" }, { '+', "fourSidedPipeCoordList" },
+        { 'b', "droppingBombCoordList" }, { 'e', "eatableBombCoordList" }, { 'B', "distanceBombCoordList" },
+        { 'T', "terminalCoordList" }, { 'E', "enemiesCoordList" }
+    };
+
     public static string Boot()
     {
         string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
@@ -23,4 +34,59 @@ static class Game
             Assert.False(output.StartsWith("error"), command + ": " + output);
         }
     }
+
+    // Boots and opens a one-level list whose level is the map (top row first, bottom-left cell (1,1)).
+    public static void Play(int targetGems, params string[] rows)
+    {
+        string folder = Boot();
+        LevelCoords level = ScriptableObject.CreateInstance<LevelCoords>();
+        level.START_FROM_VECTOR = new Vector2(1, 1);
+        level.END_AT_VECTOR = new Vector2(rows[0].Length, rows.Length);
+        level.targetGemsAmount = targetGems;
+        level.CountAverageSeconds();
+        for (int r = 0; r < rows.Length; r++)
+        {
+            for (int i = 0; i < rows[r].Length; i++)
+            {
+                Vector2 at = new Vector2(i + 1, rows.Length - r);
+                char c = rows[r][i];
+                if (c == 'P')
+                {
+                    level.playerPos = at;
+                }
+                else if (c == 'D')
+                {
+                    level.doorPos = at;
+                }
+                else if (c != '.')
+                {
+                    ((List<Vector2>)typeof(LevelCoords).GetField(Lists[c]).GetValue(level)).Add(at);
+                }
+            }
+        }
+        Application.dataPath = folder;
+        Directory.CreateDirectory(Path.Combine(folder, "Levels"));
+        File.WriteAllText(Path.Combine(folder, "Levels", "01 Test.json"), JsonUtility.ToJson(level));
+        Run("tap MenuNavigation.AcceptGPGCloud false", "tap MenuNavigation.OpenScene Levels", "tap Level1");
+    }
+
+    // One step a letter (R, L, U, D) by the control buttons: pressed for 0.1 s, then 0.3 s to arrive.
+    public static void Move(string steps)
+    {
+        foreach (char step in steps)
+        {
+            string axis = step == 'R' || step == 'L' ? "Horizontal" : "Vertical";
+            Run("tap ButtonInput." + axis + "Down " + (step == 'R' || step == 'U' ? "1" : "-1"));
+            Host.Wait(0.1f);
+            Run("tap ButtonInput." + axis + "Up");
+            Host.Wait(0.3f);
+        }
+    }
+
+    public static GameObject At(float x, float y)
+    {
+        return FieldCeller.fieldInstance.gameplayVars.cellsDict[new Vector2(x, y)].GetComponent<Cell>().isTakenBy;
+    }
+
+    public static GamePlayVariables Vars { get { return FieldCeller.fieldInstance.gameplayVars; } }
 }
