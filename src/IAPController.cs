@@ -6,7 +6,7 @@ public class IAPController : MonoBehaviour, IStoreListener
 {
     static IStoreController m_StoreController;
     static IExtensionProvider m_StoreExtensionProvider;
-    LackOfMoneyShower warningShower;
+    static LackOfMoneyShower warningShower;
 
     public static string Coins300ID = "com.telsario.myamlya.300coins";
     public static string Coins700ID = "com.telsario.myamlya.700coins";

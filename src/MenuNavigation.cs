@@ -74,6 +74,7 @@ public class MenuNavigation : MonoBehaviour
         {
             PlayerData.instance.useGoogleCloud = true;
             PlayerData.instance.InitGPG();
+            PlayerData.instance.SaveToDevice();
         }
         else
         {

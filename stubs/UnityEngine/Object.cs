@@ -157,9 +157,23 @@ namespace UnityEngine
             return c;
         }
 
+        // A name with '/' is a path up the hierarchy ("Row/Buy"), as in Unity; a leading '/' means from a root.
         public static GameObject Find(string name)
         {
-            return Engine.objects.Find(g => g.name == name && g.activeInHierarchy);
+            string[] path = name.Split('/');
+            return Engine.objects.Find(g => g.activeInHierarchy && EndsWithPath(g.transform, path));
+        }
+
+        static bool EndsWithPath(Transform t, string[] path)
+        {
+            for (int i = path.Length - 1; i >= 0; i--, t = t.parent)
+            {
+                if (i == 0 && path[0].Length == 0 && path.Length > 1)
+                    return t == null;
+                if (t == null || t.gameObject.name != path[i])
+                    return false;
+            }
+            return true;
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)
