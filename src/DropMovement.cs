@@ -155,7 +155,7 @@ public class DropMovement : Movement
     {
         if (canMoveLeft || canMoveRight)
         {
-            if (baseObj.pCClass.TopCenterNeighbour && baseObj.pCClass.TopCenterNeighbour.GetComponent<BaseObject>().movable)
+            if (baseObj.pCClass.TopCenterNeighbour && baseObj.pCClass.TopCenterNeighbour.GetComponent<DropMovement>())
             {
                 if (baseObj.pCClass.TopCenterNeighbour.GetComponent<DropMovement>().canMoveLeftNext || baseObj.pCClass.TopCenterNeighbour.GetComponent<DropMovement>().canMoveRightNext || baseObj.pCClass.TopCenterNeighbour.GetComponent<DropMovement>().canMoveRight || baseObj.pCClass.TopCenterNeighbour.GetComponent<DropMovement>().canMoveLeft)
                 {
