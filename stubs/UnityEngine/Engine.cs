@@ -220,8 +220,7 @@ namespace UnityEngine
                 if (!mb.started && Live(mb))
                 {
                     mb.started = true;
-                    if (Invoke(mb, "Start") is IEnumerator e)
-                        mb.StartCoroutine(e);
+                    Invoke(mb, "Start");
                 }
             }
         }

@@ -53,8 +53,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.Error.WriteLine(message == null ? "Null" : message.ToString());
-        public static void LogWarning(object message) => Log("Warning: " + message);
-        public static void LogError(object message) => Log("Error: " + message);
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
     }
 

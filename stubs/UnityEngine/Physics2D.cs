@@ -77,7 +77,6 @@ namespace UnityEngine
 
     public enum ForceMode2D
     {
-        Force,
         Impulse
     }
 
@@ -86,10 +85,10 @@ namespace UnityEngine
         public float angularVelocity;
         public float angularDrag = 0.05f;
 
-        // Inertia is taken as 1.
+        // An impulse with inertia taken as 1.
         public void AddTorque(float torque, ForceMode2D mode)
         {
-            angularVelocity += mode == ForceMode2D.Impulse ? torque : torque * 0.02f;
+            angularVelocity += torque;
         }
 
         // One fixed step: turn about z, then damp as Unity does.

@@ -11,11 +11,7 @@ namespace UnityEngine
         Transform p;
         List<Transform> children = new List<Transform>();
 
-        public Transform parent
-        {
-            get => p;
-            set => SetParent(value);
-        }
+        public Transform parent => p;
 
         public Vector3 localPosition
         {
