@@ -187,11 +187,14 @@ public static partial class Host
     static void Swipe(float dx, float dy)
     {
         Vector2 start = new Vector2(Screen.width / 2f, Screen.height / 2f);
-        Input.SetTouches(new Touch { position = start, phase = TouchPhase.Began });
+        // A held tongue is a finger on its button, the first touch, as on a phone.
+        PlayerMovement player = UnityEngine.Object.FindObjectOfType<PlayerMovement>();
+        Touch[] held = player && player.tonguePressed ? new[] { new Touch { phase = TouchPhase.Stationary } } : new Touch[0];
+        Input.SetTouches(held.Append(new Touch { position = start, phase = TouchPhase.Began }).ToArray());
         Engine.Frame();
-        Input.SetTouches(new Touch { position = start + new Vector2(dx, dy), phase = TouchPhase.Moved });
+        Input.SetTouches(held.Append(new Touch { position = start + new Vector2(dx, dy), phase = TouchPhase.Moved }).ToArray());
         Engine.Frame();
-        Input.SetTouches(new Touch { position = start + new Vector2(dx, dy), phase = TouchPhase.Ended });
+        Input.SetTouches(held.Append(new Touch { position = start + new Vector2(dx, dy), phase = TouchPhase.Ended }).ToArray());
     }
 
     // A press released on the field cell x, y.

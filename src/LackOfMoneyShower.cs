@@ -44,8 +44,8 @@ public class LackOfMoneyShower : MonoBehaviour
     {
         ic.a = 255f;
         tc.a = 255f;
-        img.CrossFadeAlpha(1f, 0f, true);
-        text.CrossFadeAlpha(1f, 0f, true);
+        img.CrossFadeAlpha(255f, 5f, true);
+        text.CrossFadeAlpha(255f, 5f, true);
 
         img.color = ic;
         text.color = tc;

@@ -89,12 +89,14 @@ public class MenuNavigation : MonoBehaviour
     {
         PlayerData.instance.useGoogleCloud = true;
         PlayerData.instance.InitGPG();
+        PlayerData.instance.SaveToDevice();
     }
 
     public void DisconnectFromGP()
     {
         PlayerData.instance.useGoogleCloud = false;
         PlayerData.instance.SignOutUser();
+        PlayerData.instance.SaveToDevice();
     }
 
     public void LoadFromGP()
@@ -119,6 +121,7 @@ public class MenuNavigation : MonoBehaviour
             PlayerData.instance.language = 0;
             LocalizationManager.instance.ChangeLanguage(0);
         }
+        PlayerData.instance.SaveToDevice();
     }
 
     public void BackToMenuAccept()

@@ -157,6 +157,7 @@ public class PlayerData : MonoBehaviour
                     GameData gameData = GameData.FromBytes(data);
                     //Method READ SAVE VALUE FROM BINARY
                     SetValuesFromGameData(gameData);
+                    SaveToDevice();
                     if (StatusBar.instance != null)
                         StatusBar.instance.Add("Save loaded");
                 }

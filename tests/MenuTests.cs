@@ -73,11 +73,18 @@ public class MenuTests
         Assert.Equal((15, 4), (cloud.Currency, cloud.destroyCellBuffsAmount));
         Assert.Contains("Writing save file", Play.Status());
 
-        Game.Run("tap MenuNavigation.DisconnectFromGP", "tap Resurrections/Buy", "tap BackButton");
+        Game.Run("tap MenuNavigation.DisconnectFromGP");
         Assert.Contains("Signing user out", Play.Status());
+        Play.ForgetServices();
+        Play.Reboot(folder);
+        Assert.DoesNotContain("User signed in", Play.Status());
+        Game.Run("tap MenuNavigation.OpenScene Shop", "tap BuffsTab", "tap Resurrections/Buy", "tap BackButton");
         Assert.Equal((10, 15), (Play.Saved(folder).Currency, GameData.FromBytes(File.ReadAllBytes(Directory.GetFiles(Path.Combine(folder, "cloud"), "*.sav").Single())).Currency));
         Game.Run("tap OptionsButton", "tap ConnectButton", "tap LoadCloudButton");
         Assert.Contains("Save loaded", Play.Status());
+        Play.ForgetServices();
+        Play.Reboot(folder);
+        Assert.Contains("User signed in", Play.Status());
         Assert.Equal(("15", 3), (Play.Text("Currency"), Play.Data.ressurectionBuffsAmount));
         Assert.Equal(0, Engine.ExceptionCount);
     }
@@ -259,8 +266,10 @@ public class MenuTests
     [Fact]
     public void LanguageButtonTurnsEveryTextToRussianAndBack()
     {
-        Game.Boot();
-        Game.Run("tap No", "tap OptionsButton", "tap LanguageButton", "tap TutorialButton");
+        string folder = Game.Boot();
+        Game.Run("tap No", "tap OptionsButton", "tap LanguageButton");
+        Play.Reboot(folder);
+        Game.Run("tap OptionsButton", "tap TutorialButton");
         List<TextLocalizer> texts = Engine.SceneObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<TextLocalizer>()).Where(t => t).ToList();
         Assert.True(texts.Count >= 15);
         Assert.All(texts, t => Assert.Equal(t.rus, t.GetComponent<Text>().text));

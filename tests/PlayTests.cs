@@ -85,14 +85,16 @@ public class PlayTests
     [Fact]
     public void TheTongueEatsANeighbourWithoutMoving()
     {
-        Game.Play(1, "P*.D");
-        Game.Run("tap ButtonInput.TongueDown", "tap ButtonInput.HorizontalDown 1");
+        Game.Play(1, "*P*D");
+        Game.Run("tap ButtonInput.TongueDown", "tap ButtonInput.HorizontalDown -1");
         Host.Wait(0.1f);
         Game.Run("tap ButtonInput.HorizontalUp", "tap ButtonInput.TongueUp");
         Host.Wait(0.5f);
-        Assert.Equal(new Vector2(1, 1), PlayerAt);
-        Assert.Equal(1, Game.Vars.gemsEatenAmount);
-        Assert.Null(Game.At(2, 1));
+        Game.Run("tap ButtonInput.Pause", "set ControlDropdown 0", "tap ButtonInput.Pause", "tap ButtonInput.TongueDown", "swipe 200 0", "tap ButtonInput.TongueUp");
+        Host.Wait(0.5f);
+        Assert.Equal(new Vector2(2, 1), PlayerAt);
+        Assert.Equal(2, Game.Vars.gemsEatenAmount);
+        Assert.Equal((null, null), (Game.At(1, 1), Game.At(3, 1)));
         Assert.Equal(0, Engine.ExceptionCount);
     }
 

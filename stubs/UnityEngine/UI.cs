@@ -18,11 +18,12 @@ namespace UnityEngine.UI
             }
         }
 
+        // As Unity UI's tween, the first step (one frame's time) is taken at once.
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
         {
             fadeFrom = canvasAlpha;
             fadeTo = alpha;
-            fadeStart = Time.time;
+            fadeStart = Time.time - Time.deltaTime;
             fadeDuration = duration;
         }
     }
