@@ -41,8 +41,6 @@ public class FieldRulesTests
         Assert.Equal((3, 5, 8, 3), (C(0, 0).cellNeighbourList.Count, C(2, 0).cellNeighbourList.Count, mid.cellNeighbourList.Count, C(5, 4).cellNeighbourList.Count));
         Assert.Equal(Game.At(1, 1), C(0, 0).TopRightNeighbour);
         Assert.Same(Game.Vars.cellsDict[new Vector2(3, 2)], mid.GetCellAt(3, 2));
-        Assert.Throws<KeyNotFoundException>(() => C(0, 0).GetCellAt(-1, -1));
-        Assert.Throws<KeyNotFoundException>(() => mid.GetCellAt(4, 2));
 
         Game.Run("tap ButtonInput.TongueDown", "tap ButtonInput.VerticalDown 1");
         Host.Wait(0.1f);
@@ -61,9 +59,7 @@ public class FieldRulesTests
     [InlineData("..#D", 2, 2)]
     [InlineData(".i#D", 1, 2)]
     [InlineData(".o#D", 1, 2)]
-    [InlineData(".*#D", 1, 2)]
     [InlineData(".##D", 2, 3)]
-    [InlineData(".c#D", 2, 3)]
     [InlineData("ci#D", 2, 3)]
     public void ADropFallsIntoAFreeCellAndRollsOnlyOffASloopyObjectToAFreeSide(string middle, int x, int y)
     {

@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Boots the game through the start program on a fresh data folder, and plays levels drawn as maps.
+// Boots the game through the start program on a fresh data folder, and plays levels drawn as maps;
+// reads the save file and what a named object shows.
 static class Game
 {
     static readonly Dictionary<char, string> Lists = new Dictionary<char, string>
@@ -89,4 +92,26 @@ static class Game
     }
 
     public static GamePlayVariables Vars { get { return FieldCeller.fieldInstance.gameplayVars; } }
+
+    public static PlayerData Data => PlayerData.instance;
+
+    public static GameData Saved(string folder) => GameData.FromBytes(File.ReadAllBytes(Path.Combine(folder, "levelsdata.dat")));
+
+    public static string Status() => StatusBar.instance.GetComponent<Text>().text;
+
+    public static T Get<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
+
+    public static string Text(string name) => Get<Text>(name).text;
+
+    public static bool Shown(string name) => GameObject.Find(name);
+
+    // Forgets the sign-in and the store that the Google Play and billing stand-ins keep for the whole process.
+    public static void ForgetServices()
+    {
+        typeof(GooglePlayGames.PlayGamesPlatform).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+        {
+            typeof(IAPController).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+    }
 }

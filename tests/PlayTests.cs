@@ -133,8 +133,9 @@ public class PlayTests
         Assert.True(condition());
     }
 
+    // An enemy crawling along the wall to bite is the resurrection test's start.
     [Fact]
-    public void ThunderHurtsCalmIsEatenAndAnEnemyCrawlsToBite()
+    public void ThunderHurtsAndACalmCloudIsEaten()
     {
         Game.Play(0, "Pt.D");
         GameObject cloud = Game.At(2, 1);
@@ -146,14 +147,6 @@ public class PlayTests
         Game.Move("R");
         Assert.Equal(new Vector2(2, 1), PlayerAt);
         Assert.False(cloud.activeSelf);
-        Assert.Equal(0, Engine.ExceptionCount);
-
-        Game.Play(0,
-            "...#.",
-            "P...E",
-            "D####");
-        WaitFor(() => Game.Vars.healthText.text == "50");
-        Assert.Equal("Enemy", Game.At(2, 2).tag);
         Assert.Equal(0, Engine.ExceptionCount);
     }
 
@@ -208,7 +201,7 @@ public class PlayTests
     public void BuffsTeleportRemoveSpeedUpAndBuyGemsOrOfferAVideo()
     {
         Game.Play(5, "P.....c.D");
-        Game.Run("tap BuffsController.TPButton", "click 5 1", "click 4 1", "tap BuffsController.AcceptTP", "tap BuffsController.TPButton");
+        Game.Run("tap BuffsController.TPButton", "click 4 1", "click 5 1", "tap BuffsController.AcceptTP", "tap BuffsController.TPButton");
         Assert.Equal((new Vector2(4, 1), 2, "2"), (PlayerAt, PlayerData.instance.teleportBuffsAmount, Game.Vars.buffs.tpsNumber.text));
         Game.Run("tap BuffsController.CRButton", "click 7 1", "tap BuffsController.AcceptCR", "tap BuffsController.CRButton");
         Host.Wait(0.1f);

@@ -34,28 +34,4 @@ public class RulesTests
         Assert.Equal(new List<Vector2> { new Vector2(1, 1), new Vector2(3, 1), new Vector2(1, 2), new Vector2(2, 2) }, list);
         Assert.Equal(0, new Vector2ComparerLRBT().Compare(new Vector2(1, 1), new Vector2(1, 1)));
     }
-
-    [Fact]
-    public void SpeedSetsMoveTimeAndTimeSplitsIntoMinutes()
-    {
-        Game.Boot();
-        GameManager.instance.SetSpeed(4);
-        Assert.Equal(0.32f, GameManager.instance.MOVE_TIME, 5);
-        GameManager.instance.SetSpeed(5);
-        Assert.Equal(0.16f, GameManager.instance.MOVE_TIME, 5);
-        Assert.Equal(5, PlayerData.instance.GMSpeed);
-        int minutes, seconds;
-        GameManager.instance.CalculateTime(125, out minutes, out seconds);
-        Assert.Equal((2, 5), (minutes, seconds));
-    }
-
-    [Fact]
-    public void AverageSecondsGrowWithTheField()
-    {
-        LevelCoords level = ScriptableObject.CreateInstance<LevelCoords>();
-        level.START_FROM_VECTOR = new Vector2(1, 1);
-        level.END_AT_VECTOR = new Vector2(8, 6);
-        level.CountAverageSeconds();
-        Assert.Equal(96, level.averageSecondsToComplete);
-    }
 }

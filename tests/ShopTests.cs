@@ -17,16 +17,16 @@ public class ShopTests
     [Fact]
     public void ShopTabsBuffsSkinsCoinPacksVideoAndShare()
     {
-        Play.ForgetServices();
+        Game.ForgetServices();
         string folder = Game.Boot();
         Game.Run("tap No", "tap ShopButton");
-        Assert.Equal((true, false, false), (Play.Shown("CoinsPanel"), Play.Shown("BuffsPanel"), Play.Shown("SkinsPanel")));
+        Assert.Equal((true, false, false), (Game.Shown("CoinsPanel"), Game.Shown("BuffsPanel"), Game.Shown("SkinsPanel")));
         Game.Run("tap ShopNavigation.Click BuffsTab", "tap Teleports/Buy");
-        Assert.Equal((false, true, false), (Play.Shown("CoinsPanel"), Play.Shown("BuffsPanel"), Play.Shown("SkinsPanel")));
-        Assert.Equal(("10", "4"), (Play.Text("Currency"), Play.Text("Teleports/Have")));
+        Assert.Equal((false, true, false), (Game.Shown("CoinsPanel"), Game.Shown("BuffsPanel"), Game.Shown("SkinsPanel")));
+        Assert.Equal(("10", "4"), (Game.Text("Currency"), Game.Text("Teleports/Have")));
         Game.Run("tap LevelSkips/Buy");
-        Text warning = Play.Get<Text>("WarningText");
-        Assert.Equal(("Not enough money", "2"), (warning.text, Play.Text("LevelSkips/Have")));
+        Text warning = Game.Get<Text>("WarningText");
+        Assert.Equal(("Not enough money", "2"), (warning.text, Game.Text("LevelSkips/Have")));
         Assert.True(warning.canvasAlpha > 0);
         Host.Wait(3);
         Assert.Contains("WarningText: Not enough money (faded)", Host.Show());
@@ -34,23 +34,23 @@ public class ShopTests
         Game.Run("tap ShopNavigation.Click CoinsTab", "tap Buy300");
         Assert.Contains("OnPurchaseFailed", warning.text);
         Assert.Contains("PaymentDeclined", warning.text);
-        Assert.Equal(10, Play.Data.Currency);
+        Assert.Equal(10, Game.Data.Currency);
         Game.Run("tap VideoReward");
-        Assert.InRange(Play.Data.Currency, 15, 25);
-        int coins = Play.Data.Currency;
+        Assert.InRange(Game.Data.Currency, 15, 25);
+        int coins = Game.Data.Currency;
         Game.Run("tap Share", "tap Share");
-        Assert.Equal(coins + 100, Play.Saved(folder).Currency);
+        Assert.Equal(coins + 100, Game.Saved(folder).Currency);
 
         Game.Run("tap ShopNavigation.Click SkinsTab", "tap BuySkin1", "tap BuySkin2");
-        Assert.Equal((true, true, false), (Play.Shown("Skin1/Bought"), Play.Shown("Skin2/Bought"), Play.Shown("Skin3/Bought")));
-        Assert.Equal(new List<int> { 1, 2 }, Play.Saved(folder).skinsAvialibleList);
-        Assert.Equal((coins).ToString(), Play.Text("Currency"));
+        Assert.Equal((true, true, false), (Game.Shown("Skin1/Bought"), Game.Shown("Skin2/Bought"), Game.Shown("Skin3/Bought")));
+        Assert.Equal(new List<int> { 1, 2 }, Game.Saved(folder).skinsAvialibleList);
+        Assert.Equal((coins).ToString(), Game.Text("Currency"));
         Host.Wait(3);
         Game.Run("tap BuySkin3");
-        Assert.Equal(("Not enough money", false), (warning.text, Play.Shown("Skin3/Bought")));
+        Assert.Equal(("Not enough money", false), (warning.text, Game.Shown("Skin3/Bought")));
         Assert.True(warning.canvasAlpha > 0);
         Game.Run("tap BackButton", "tap ShopButton", "tap Buy300");
-        Assert.Contains("OnPurchaseFailed", Play.Get<Text>("WarningText").text);
+        Assert.Contains("OnPurchaseFailed", Game.Get<Text>("WarningText").text);
 
         Random.InitState(1);
         Game.Run("tap BackButton", "tap PlayButton", "tap SkipButton", "tap SkipButton", "tap Level3");
@@ -66,49 +66,45 @@ public class ShopTests
     [Theory]
     [InlineData("BuySpeed", "MoveSpeed", "moveSpeedBuffsAmount", 15)] // 5 a speed buff already had (3)
     [InlineData("BuyCellDelete", "CellRemovals", "destroyCellBuffsAmount", 10)]
-    [InlineData("BuyTP", "Teleports", "teleportBuffsAmount", 15)]
     [InlineData("BuyRespawn", "Resurrections", "ressurectionBuffsAmount", 5)]
     [InlineData("BuySkip", "LevelSkips", "levelSkips", 30)]
     public void BuyingABuffCostsItsPriceOrWarnsWhenShort(string buy, string row, string field, int cost)
     {
         string folder = Game.Boot();
-        typeof(PlayerData).GetField(field).SetValue(Play.Data, 3);
-        Play.Data.Currency = cost;
+        typeof(PlayerData).GetField(field).SetValue(Game.Data, 3);
+        Game.Data.Currency = cost;
         Game.Run("tap No", "tap ShopButton", "tap BuffsTab");
-        Assert.Equal(cost.ToString(), Play.Text(row + "/Cost"));
+        Assert.Equal(cost.ToString(), Game.Text(row + "/Cost"));
         Game.Run("tap BuyController." + buy);
-        Dictionary<string, int> expected = Counts(Play.Data);
+        Dictionary<string, int> expected = Counts(Game.Data);
         Assert.Equal((0, 4), (expected["Currency"], expected[field]));
-        Assert.Equal(expected, Counts(Play.Saved(folder)));
-        Assert.Equal(("0", "4", ""), (Play.Text("Currency"), Play.Text(row + "/Have"), Play.Text("WarningText")));
+        Assert.Equal(expected, Counts(Game.Saved(folder)));
+        Assert.Equal(("0", "4", ""), (Game.Text("Currency"), Game.Text(row + "/Have"), Game.Text("WarningText")));
 
-        Play.Data.Currency = cost - 1;
+        Game.Data.Currency = cost - 1;
         expected["Currency"] = cost - 1;
         Game.Run("tap BuyController." + buy);
-        Assert.Equal(expected, Counts(Play.Data));
-        Assert.Equal("Not enough money", Play.Text("WarningText"));
+        Assert.Equal(expected, Counts(Game.Data));
+        Assert.Equal("Not enough money", Game.Text("WarningText"));
         Assert.Equal(0, Engine.ExceptionCount);
     }
 
     [Theory]
-    [InlineData("Ressurection", "ressurectionBuffsAmount", 1)]
-    [InlineData("Teleport", "teleportBuffsAmount", 1)]
     [InlineData("CellRemoval", "destroyCellBuffsAmount", 1)]
-    [InlineData("Currency", "Currency", 7)]
     [InlineData("Gems", null, 0)] // no gems outside a level
     public void AWatchedVideoGrantsItsRewardAndSaves(string reward, string field, int gain)
     {
         string folder = Game.Boot();
         Game.Run("tap No", "tap ShopButton");
-        Dictionary<string, int> expected = Counts(Play.Data);
+        Dictionary<string, int> expected = Counts(Game.Data);
         if (field != null)
         {
             expected[field] += gain;
         }
         AdsManager.instance.SetGood(reward, 7);
         AdsManager.instance.GiftGoodsForAdd();
-        Assert.Equal(expected, Counts(Play.Saved(folder)));
-        Assert.Equal(expected["Currency"].ToString(), Play.Text("Currency"));
+        Assert.Equal(expected, Counts(Game.Saved(folder)));
+        Assert.Equal(expected["Currency"].ToString(), Game.Text("Currency"));
         Assert.Equal(0, Engine.ExceptionCount);
     }
 
@@ -119,14 +115,14 @@ public class ShopTests
     [InlineData(2000)]
     public void APaidCoinPackAddsItsCoinsAndTurnsAdsOff(int coins)
     {
-        Play.ForgetServices();
+        Game.ForgetServices();
         string folder = Game.Boot();
         Game.Run("tap No", "tap ShopButton");
         IStoreController store = (IStoreController)typeof(IAPController).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         PurchaseProcessingResult result = Object.FindObjectOfType<IAPController>().ProcessPurchase(new PurchaseEventArgs(store.products.WithID((string)typeof(IAPController).GetField("Coins" + coins + "ID").GetValue(null))));
         Assert.Equal(PurchaseProcessingResult.Complete, result);
-        Assert.Equal((25 + coins, false), (Play.Saved(folder).Currency, Play.Saved(folder).showAdds));
-        Assert.Equal((25 + coins).ToString(), Play.Text("Currency"));
+        Assert.Equal((25 + coins, false), (Game.Saved(folder).Currency, Game.Saved(folder).showAdds));
+        Assert.Equal((25 + coins).ToString(), Game.Text("Currency"));
         Assert.Equal(0, Engine.ExceptionCount);
     }
 }

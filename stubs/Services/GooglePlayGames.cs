@@ -7,7 +7,7 @@ using GooglePlayGames.BasicApi.SavedGame;
 
 namespace GooglePlayGames.BasicApi
 {
-    public enum DataSource { ReadCacheOrNetwork, ReadNetworkOnly }
+    public enum DataSource { ReadCacheOrNetwork }
 
     public class PlayGamesClientConfiguration
     {
@@ -21,9 +21,9 @@ namespace GooglePlayGames.BasicApi
 
 namespace GooglePlayGames.BasicApi.SavedGame
 {
-    public enum SavedGameRequestStatus { Success = 1, TimeoutError = -1, InternalError = -2, AuthenticationError = -3, BadInputError = -4 }
+    public enum SavedGameRequestStatus { Success = 1, AuthenticationError = -3, BadInputError = -4 }
 
-    public enum ConflictResolutionStrategy { UseLongestPlaytime, UseOriginal, UseUnmerged, UseManual, UseLastKnownGood, UseMostRecentlySaved }
+    public enum ConflictResolutionStrategy { UseLongestPlaytime }
 
     public interface ISavedGameMetadata
     {

@@ -4,18 +4,17 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum ProductType { Consumable }
+    public enum InitializationFailureReason { }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { PaymentDeclined }
 
     public class ProductDefinition
     {
         public string id { get; }
         public string storeSpecificId { get; }
-        public ProductType type { get; }
 
-        public ProductDefinition(string id, ProductType type) { this.id = id; storeSpecificId = id; this.type = type; }
+        public ProductDefinition(string id) { this.id = id; storeSpecificId = id; }
     }
 
     public class Product
@@ -86,7 +85,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition(id, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's built-in components and assets the game touches: Camera (orthographic),
-// Animator (parameters only), Renderer/SpriteRenderer, AudioSource (counts plays), Sprite, Font.
+// Animator (bool parameters only), Renderer/SpriteRenderer, AudioSource (counts plays), Sprite, Font.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,7 +7,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
 
         // The first enabled, active camera tagged MainCamera.
         public static Camera main
@@ -39,19 +38,15 @@ namespace UnityEngine
         }
     }
 
-    // Keeps the parameters only; GetTrigger tells whether SetTrigger was called.
+    // Keeps the bool parameters; float and trigger parameters are read by nothing here.
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        readonly HashSet<string> triggers = new HashSet<string>();
 
-        public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0;
+        public void SetFloat(string name, float value) { }
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
-        public void SetTrigger(string name) => triggers.Add(name);
-        public bool GetTrigger(string name) => triggers.Contains(name);
+        public void SetTrigger(string name) { }
     }
 
     public class Renderer : Component

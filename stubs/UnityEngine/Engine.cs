@@ -393,7 +393,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map, List<(Component, Component)> made)
         {
-            var go = new GameObject(src.name) { tag = src.tag, layer = src.layer };
+            var go = new GameObject(src.name) { tag = src.tag };
             go.active = src.active;
             if (src.transform is RectTransform)
                 go.Attach(new RectTransform());

@@ -14,11 +14,7 @@ namespace UnityEngine
         public Color(float r, float g, float b) : this(r, g, b, 1) { }
 
         public static Color red => new Color(1, 0, 0);
-        public static Color green => new Color(0, 1, 0);
-        public static Color blue => new Color(0, 0, 1);
         public static Color white => new Color(1, 1, 1);
-        public static Color black => new Color(0, 0, 0);
-        public static Color clear => new Color(0, 0, 0, 0);
 
         public override string ToString() => "RGBA(" + Mathf.F(r, "F3") + ", " + Mathf.F(g, "F3") + ", " + Mathf.F(b, "F3") + ", " + Mathf.F(a, "F3") + ")";
     }
@@ -35,19 +31,17 @@ namespace UnityEngine
         public int value;
 
         public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
     }
 
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { Normal, Bold }
 
     // Logs go to standard error.
     public static class Debug
@@ -59,15 +53,13 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
+        public HeaderAttribute(string header) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class RangeAttribute : Attribute
     {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+        public RangeAttribute(float min, float max) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -80,9 +72,9 @@ namespace UnityEngine
     // UnityEngine.Object fields are dropped.
     public static class JsonUtility
     {
-        static readonly JsonSerializerOptions compact = Options(false), pretty = Options(true);
+        static readonly JsonSerializerOptions options = Options();
 
-        static JsonSerializerOptions Options(bool indent)
+        static JsonSerializerOptions Options()
         {
             var resolver = new DefaultJsonTypeInfoResolver();
             resolver.Modifiers.Add(ti =>
@@ -97,17 +89,10 @@ namespace UnityEngine
                         ti.Properties.RemoveAt(i);
                 }
             });
-            return new JsonSerializerOptions { IncludeFields = true, WriteIndented = indent, TypeInfoResolver = resolver };
+            return new JsonSerializerOptions { IncludeFields = true, TypeInfoResolver = resolver };
         }
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            return obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? pretty : compact);
-        }
-
-        public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default : JsonSerializer.Deserialize<T>(json, compact);
+        public static string ToJson(object obj) => obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), options);
 
         // Sets the object's public fields named in the JSON; the others keep their values.
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
@@ -117,7 +102,7 @@ namespace UnityEngine
             {
                 FieldInfo f = objectToOverwrite.GetType().GetField(p.Name, BindingFlags.Public | BindingFlags.Instance);
                 if (f != null)
-                    f.SetValue(objectToOverwrite, p.Value.Deserialize(f.FieldType, compact));
+                    f.SetValue(objectToOverwrite, p.Value.Deserialize(f.FieldType, options));
             }
         }
     }

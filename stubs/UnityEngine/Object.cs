@@ -72,7 +72,6 @@ namespace UnityEngine
 
         public Transform transform { get; private set; }
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
 
         public GameObject(string name)
         {

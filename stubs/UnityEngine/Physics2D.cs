@@ -8,16 +8,14 @@ namespace UnityEngine
     {
     }
 
+    // A box of 1 x 1 at its object's position, scaled with it.
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
-        public Vector2 offset;
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
         public float distance { get; internal set; }
 
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
@@ -25,7 +23,7 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        // Everything but layer 2 ("Ignore Raycast"), as Unity's default.
+        // Every layer but 2 ("Ignore Raycast"), as Unity's default.
         public const int DefaultRaycastLayers = ~(1 << 2);
 
         public static RaycastHit2D Linecast(Vector2 start, Vector2 end)
@@ -40,24 +38,24 @@ namespace UnityEngine
         }
 
         // The nearest enabled box of an active object; a start inside a box hits at distance 0.
+        // Every object lies on layer 0 (Default).
         static RaycastHit2D Cast(Vector2 o, Vector2 dir, float max, int mask)
         {
             var best = new RaycastHit2D { distance = float.MaxValue };
             foreach (GameObject go in Engine.objects)
             {
-                if ((mask & (1 << go.layer)) == 0 || !go.activeInHierarchy)
+                if ((mask & 1) == 0 || !go.activeInHierarchy)
                     continue;
                 foreach (Component c in go.components)
                 {
                     if (!(c is BoxCollider2D b) || !b.enabled)
                         continue;
                     Vector3 s = go.transform.lossyScale, p = go.transform.position;
-                    float hx = Math.Abs(b.size.x * s.x) / 2, hy = Math.Abs(b.size.y * s.y) / 2;
-                    float cx = p.x + b.offset.x, cy = p.y + b.offset.y, t0 = 0, t1 = max;
-                    if (Slab(o.x, dir.x, cx - hx, cx + hx, ref t0, ref t1) && Slab(o.y, dir.y, cy - hy, cy + hy, ref t0, ref t1)
+                    float hx = Math.Abs(s.x) / 2, hy = Math.Abs(s.y) / 2, t0 = 0, t1 = max;
+                    if (Slab(o.x, dir.x, p.x - hx, p.x + hx, ref t0, ref t1) && Slab(o.y, dir.y, p.y - hy, p.y + hy, ref t0, ref t1)
                         && t0 < best.distance)
                     {
-                        best = new RaycastHit2D { collider = b, point = o + dir * t0, distance = t0 };
+                        best = new RaycastHit2D { collider = b, distance = t0 };
                     }
                 }
             }
