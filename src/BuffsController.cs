@@ -91,6 +91,8 @@ public class BuffsController : MonoBehaviour
     public void CloseAdd()
     {
         addOfferPanel.SetActive(false);
+        if (FieldCeller.fieldInstance.gameplayVars.playerHealth <= 0)
+            FieldCeller.fieldInstance.gameplayVars.GameLost();
     }
 
     public void OfferRessurection()

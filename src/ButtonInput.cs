@@ -103,6 +103,7 @@ public class ButtonInput : MonoBehaviour
                 gameObject.SetActive(false);
             }
             joystick.SetActive(false);
+            joyBorders.SetActive(false);
         }
         else
         {

@@ -52,11 +52,11 @@ public class CameraFollower : MonoBehaviour
             posy = Mathf.Lerp(posy, pposy, smoothing * Time.deltaTime);
             if (camHeight >= fieldHeight / 2)
             {           
-                posy = (to.y - fr.y + 1)/2;
+                posy = (to.y + fr.y)/2;
             }
             if (camWidth >= fieldWidth / 2)
             {                
-                posx = (to.x - fr.x + 1) / 2 ;
+                posx = (to.x + fr.x) / 2 ;
             }         
             if (clampWidth)
             {
@@ -70,7 +70,7 @@ public class CameraFollower : MonoBehaviour
             if (clampHeight)
             {
                 posy = Mathf.Clamp(posy, fr.y - 1.5f + camHeight, to.y + 1.5f - camHeight);
-                if (cam.orthographicSize < fieldWidth * Screen.width / Screen.height / 2)
+                if (cam.orthographicSize < fieldWidth * Screen.height / Screen.width / 2)
                 {
                     posx = Mathf.Clamp(posx, fr.x - 1.5f + camWidth, to.x + 1.5f - camWidth);
                 }

@@ -275,7 +275,7 @@ public class DropMovement : Movement
             yield return new WaitForSeconds(GameManager.instance.MINI_MOVE_DELAY);
             if (degree < GameManager.instance.TRANSACTION_SPEED * 90 * 4)
             {
-                transform.Rotate(new Vector3(0, 0, degree));
+                transform.Rotate(new Vector3(0, 0, -degree * degreeValue));
                 degree = 0;
                 break;
             }

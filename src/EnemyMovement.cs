@@ -153,7 +153,7 @@ public class EnemyMovement : Movement
             yield return new WaitForSeconds(GameManager.instance.MINI_MOVE_DELAY);
             if (degree < rotationIncrement)
             {
-                transform.Rotate(new Vector3(0, 0, degree));
+                transform.Rotate(new Vector3(0, 0, -degree * degreeValue));
                 degree = 0;
                 playerBiterCounter--;
                 playerBiterCounter = playerBiterCounter <= 0 ? 0 : playerBiterCounter;

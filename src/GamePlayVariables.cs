@@ -299,7 +299,7 @@ public class GamePlayVariables : MonoBehaviour
 
         if(proceedingScore<= 0)
         {
-            proceedingScore = 10;
+            proceedingScore = 0;
         }
 
         score = proceedingScore * 10 + cloudsEatenAmount * 20 + (gemsEatenAmount - targetGemsAmount) * 100 + bombsEatenAmount * 200 + starsEatenAmount * 500 - turnsMade * 2;

@@ -40,9 +40,9 @@ public abstract class Movement : MonoBehaviour
 
   public void PushSelf(GameObject to, float speed)
   {
-    // The move uses the base speed; the speed argument is not read. A dropping object also rotates
+    // The move runs at the given speed multiplier. A dropping object also rotates
     // -90 when pushed left and 90 otherwise.
-    Move(to);
+    Move(to, speed);
     if (GetComponent<DropMovement>())
     {
       if (to.transform.position.x < transform.position.x) { GetComponent<DropMovement>().Rotate(-90); }

@@ -125,6 +125,7 @@ public class PlayerData : MonoBehaviour
             (status, data) =>
             {
 			};
+            GameData data = FulfilledGameData();
             Action<SavedGameRequestStatus, ISavedGameMetadata> updateGame = (status, game) =>
             {
           //READ TO WRITE
@@ -132,12 +133,10 @@ public class PlayerData : MonoBehaviour
                 {
                     currentGame = game;
                     PlayGamesPlatform.Instance.SavedGame.ReadBinaryData(game, readBinaryCallback);
+                    WriteSaveGame(currentGame, GameData.ToBytes(data), saveCompleted);
               }
             };
-            GameData data = FulfilledGameData();
             ReadSaveGame("MyamlyaSave", updateGame);
-            if (currentGame != null)
-                WriteSaveGame(currentGame, GameData.ToBytes(data), saveCompleted);
         }
     }
     public void LoadGame()
@@ -368,8 +367,9 @@ public class PlayerData : MonoBehaviour
         }
         BinaryFormatter bf = new BinaryFormatter();
         FileStream file = File.Open(Application.persistentDataPath + "/levelsdata.dat", FileMode.Open);
-        GameData data = (GameData)bf.Deserialize(file);
-        file.Close();
+        GameData data;
+        try { data = (GameData)bf.Deserialize(file); }
+        finally { file.Close(); }
         if (StatusBar.instance != null)
             StatusBar.instance.Add("Loading data from device");
         SetValuesFromGameData(data);

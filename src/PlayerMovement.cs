@@ -236,7 +236,7 @@ public class PlayerMovement: Movement {
 		if (GameManager.instance.mobileControl == MobileControlType.Swipe) {
 			if (Input.touchCount > 0) {
 				Touch myTouch = Input.touches [0];
-				if(tonguePressed){
+				if(tonguePressed && Input.touchCount > 1){
 					myTouch = Input.touches[1];
 				}
 				if (myTouch.phase == TouchPhase.Began) {
@@ -340,7 +340,7 @@ public class PlayerMovement: Movement {
 				return;
 			}
 			GameObject target = FindNearestCell(rayPos);
-			if(AbleToTP(target)){
+			if(target && AbleToTP(target)){
 				DeselectCell();
 				selectedCell = target;
 				selectedCell.GetComponent<Cell>().Highlight(true);
@@ -360,7 +360,7 @@ public class PlayerMovement: Movement {
 	}
 
 	public void TPtoCell(){
-		if(AbleToTP(selectedCell)){
+		if(selectedCell && AbleToTP(selectedCell)){
 			PlayerData.instance.teleportBuffsAmount--;
 			isMoving = true;
 			baseObj.SetDC(selectedCell);
@@ -389,7 +389,7 @@ public class PlayerMovement: Movement {
 				return;
 			}
 			GameObject target = FindNearestCell(rayPos);
-			if(CellDestroyable(target)){
+			if(target && CellDestroyable(target)){
 				DeselectCell();
 				selectedCell = target;
 				selectedCell.GetComponent<Cell>().Highlight(true);
@@ -398,7 +398,7 @@ public class PlayerMovement: Movement {
 	}
 
 	public void DestroyCell(){
-		if(CellDestroyable(selectedCell)){
+		if(selectedCell && CellDestroyable(selectedCell)){
 			PlayerData.instance.destroyCellBuffsAmount--;
 			selectedCell.GetComponent<Cell>().isTakenBy.GetComponent<BaseObject>().SafeRemove(0.02f);
 			DeselectCell();
@@ -412,7 +412,9 @@ public class PlayerMovement: Movement {
 		int x = (int) at.x;
 		int y = (int) at.y;
 		Vector2 pos = new Vector2(x, y);
-		return FieldCeller.fieldInstance.gameplayVars.cellsDict[pos];
+		GameObject cell;
+		FieldCeller.fieldInstance.gameplayVars.cellsDict.TryGetValue(pos, out cell);
+		return cell;
 	}
 
 	public void DeselectCell(){

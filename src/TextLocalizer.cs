@@ -38,7 +38,7 @@ public class TextLocalizer : MonoBehaviour
                     text.font = specialFont;
                 }
 
-                if (specialFontStyle != FontStyle.Bold)
+                if (specialFontStyle != FontStyle.Normal)
                 {
                     text.fontStyle = specialFontStyle;
                 }

@@ -25,12 +25,6 @@ public class WheelSpinner : MonoBehaviour
     private void CheckAviabilityToLaunch()
     {
         price = 0;
-        PlayerData.instance.spinCost += 5;
-        if (PlayerData.instance.spinCost >= 40)
-        {
-            PlayerData.instance.spinCost = 40;
-        }
-
 
         if (System.DateTime.Now>=PlayerData.instance.nextSpinDate)
         {
@@ -68,6 +62,7 @@ public class WheelSpinner : MonoBehaviour
             timetoDayAhead = timetoDayAhead.AddDays(1);
             PlayerData.instance.nextSpinDate = timetoDayAhead;
             PlayerData.instance.spinCost = 10;
+            price = 0;
         }
 
         spinBtn.interactable=false;
@@ -129,6 +124,11 @@ public class WheelSpinner : MonoBehaviour
         PlayerData.instance.Currency -= price;
 
         FindObjectOfType<WheelPrizer>().RevenuePlayer(closestObject.GetComponent<WheelItem>());
+        PlayerData.instance.spinCost += 5;
+        if (PlayerData.instance.spinCost >= 40)
+        {
+            PlayerData.instance.spinCost = 40;
+        }
         CheckAviabilityToLaunch();
 
     }

@@ -103,10 +103,10 @@ public class FieldRulesTests
     }
 
     // 7x1 field: 14 s average. Cloud 20 + star 500 + bomb 200 + one extra gem 100 - 6 turns x 2 = 808,
-    // plus (14 - 2 s) x 10 when won at 2 s, or 10 x 10 when no time is left.
+    // plus (14 - 2 s) x 10 when won at 2 s, or nothing when no time is left.
     [Theory]
     [InlineData(0f, 928)]
-    [InlineData(20f, 908)]
+    [InlineData(20f, 808)]
     public void ScoreCountsTimeLeftCloudsExtraGemsBombsStarsLessTurns(float waitFirst, int score)
     {
         Game.Play(1, "Pcse**D");

@@ -40,7 +40,9 @@ public class MenuTests
         Game.Run("tap MenuNavigation.AcceptGPGCloud true");
         Assert.False(Game.Shown("GPSAcceptionPanel"));
         Assert.Contains("User signed in", Game.Status());
-        Game.Run("tap MenuNavigation.OpenScene Shop", "tap BuffsTab", "tap CellRemovals/Buy");
+        Game.Run("tap MenuNavigation.OpenScene Shop");
+        Assert.Single(Directory.GetFiles(Path.Combine(folder, "cloud"), "*.sav"));
+        Game.Run("tap BuffsTab", "tap CellRemovals/Buy");
         GameData cloud = GameData.FromBytes(File.ReadAllBytes(Directory.GetFiles(Path.Combine(folder, "cloud"), "*.sav").Single()));
         Assert.Equal((15, 4), (cloud.Currency, cloud.destroyCellBuffsAmount));
         Assert.Contains("Writing save file", Game.Status());
@@ -169,10 +171,9 @@ public class MenuTests
     }
 
     [Theory]
-    [InlineData(true, 10, 15, 15, true)] // paid: the price rises by 5
-    [InlineData(true, 10, 14, 15, false)] // paid, coins short: the button is off
-    [InlineData(true, 38, 100, 40, true)] // the price stops at 40
-    public void WheelPriceIsFreeOnceADayElseRisingToForty(bool spunToday, int cost, int coins, int price, bool canSpin)
+    [InlineData(true, 15, 15, 15, true)] // paid: the saved price
+    [InlineData(true, 15, 14, 15, false)] // paid, coins short: the button is off
+    public void WheelPriceIsFreeOnceADayElseTheSavedPrice(bool spunToday, int cost, int coins, int price, bool canSpin)
     {
         Game.Boot();
         Game.Data.nextSpinDate = spunToday ? DateTime.Now.AddHours(5) : DateTime.Now.AddSeconds(-1);

@@ -25,6 +25,11 @@ public class PlayTests
         Assert.Equal(2, cam.orthographicSize);
         Assert.InRange(cam.transform.position.x, 7.4f, 8.375f);
         Assert.InRange(cam.transform.position.y, 1.5f, 1.6f);
+        (Screen.width, Screen.height) = (1280, 720);
+        Game.Run("tap MenuNavigation.BackToMenuAccept", "tap Level1");
+        Host.Wait(1);
+        cam = Camera.main;
+        Assert.Equal((4f, 4.5f, 3.5f), (cam.orthographicSize, cam.transform.position.x, cam.transform.position.y));
         Assert.Equal(0, Engine.ExceptionCount);
     }
 
@@ -90,7 +95,10 @@ public class PlayTests
         Host.Wait(0.1f);
         Game.Run("tap ButtonInput.HorizontalUp", "tap ButtonInput.TongueUp");
         Host.Wait(0.5f);
-        Game.Run("tap ButtonInput.Pause", "set ControlDropdown 0", "tap ButtonInput.Pause", "tap ButtonInput.TongueDown", "swipe 200 0", "tap ButtonInput.TongueUp");
+        Game.Run("tap ButtonInput.Pause", "set ControlDropdown 0", "tap ButtonInput.Pause", "tap ButtonInput.TongueDown");
+        Input.SetTouches(new Touch { phase = TouchPhase.Stationary });
+        Engine.Frame();
+        Game.Run("swipe 200 0", "tap ButtonInput.TongueUp");
         Host.Wait(0.5f);
         Assert.Equal(new Vector2(2, 1), PlayerAt);
         Assert.Equal(2, Game.Vars.gemsEatenAmount);
@@ -193,6 +201,12 @@ public class PlayTests
         Assert.Equal(("100", 0, 1), (Game.Vars.healthText.text, PlayerData.instance.ressurectionBuffsAmount, AppodealAds.Unity.Api.Appodeal.ShowCount));
         WaitFor(() => buffs.ressurectionPanel.activeSelf);
         Game.Run("tap No");
+        Assert.True(Game.Vars.losePanel.activeSelf);
+        PlayerData.instance.askForAds = true;
+        Game.Run("tap ReplayButton");
+        WaitFor(() => Game.Vars.buffs.ressurectionPanel.activeSelf);
+        PlayerData.instance.ressurectionBuffsAmount = 0;
+        Game.Run("tap Yes", "tap CloseAdd");
         Assert.True(Game.Vars.losePanel.activeSelf);
         Assert.Equal(0, Engine.ExceptionCount);
     }

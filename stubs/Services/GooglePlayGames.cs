@@ -1,5 +1,6 @@
 // Stand-in for Google Play Games Services for Unity (GooglePlayGames...): sign-in is a local player
 // at once; the saved-game "cloud" is a folder of files under Application.persistentDataPath/cloud/.
+// Opening a saved game answers on the next frame, as the plugin's callbacks come back later.
 using System;
 using System.IO;
 using GooglePlayGames.BasicApi;
@@ -113,7 +114,7 @@ namespace GooglePlayGames
                 meta.TotalTimePlayed = TimeSpan.FromTicks(long.Parse(lines[0]));
                 meta.Description = string.Join("\n", lines, 1, lines.Length - 1);
             }
-            completedCallback(SavedGameRequestStatus.Success, meta);
+            UnityEngine.Engine.OnNextFrame(() => completedCallback(SavedGameRequestStatus.Success, meta));
         }
 
         void ISavedGameClient.ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)

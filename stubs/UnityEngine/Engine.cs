@@ -16,6 +16,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly List<Coroutine> routines = new List<Coroutine>();
+        static readonly List<Action> nextFrame = new List<Action>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly Dictionary<Type, FieldInfo[]> fields = new Dictionary<Type, FieldInfo[]>();
         static readonly WaitForFixedUpdate fixedWait = new WaitForFixedUpdate();
@@ -52,6 +53,7 @@ namespace UnityEngine
             RunStarts();
             tick++;
             Call("Update");
+            RunHandedBack();
             tick++;
             Resume(r => r.wait == null ? r.frame < FrameCount
                 : r.wait is WaitForSeconds ? r.frame < FrameCount && time >= r.until - 1e-4
@@ -63,6 +65,26 @@ namespace UnityEngine
             ApplyPending();
             Input.Clear();
             GUI.Clear();
+        }
+
+        // A service's answer handed back to the game thread, as plugins do: run at the next frame's Update.
+        internal static void OnNextFrame(Action a) => nextFrame.Add(a);
+
+        static void RunHandedBack()
+        {
+            Action[] due = nextFrame.ToArray();
+            nextFrame.Clear();
+            foreach (Action a in due)
+            {
+                try
+                {
+                    a();
+                }
+                catch (Exception e)
+                {
+                    Report(e);
+                }
+            }
         }
 
         // Destroys asked for while a scene is built (a duplicate singleton's Awake) are done right
@@ -99,6 +121,7 @@ namespace UnityEngine
             assets.Clear();
             behaviours.Clear();
             routines.Clear();
+            nextFrame.Clear();
             pendingDestroy.Clear();
             SceneManager.Clear();
             Input.Clear();
