@@ -26,7 +26,7 @@ public class AttemptMoveDamager : MonoBehaviour {
 	}
 
 	private IEnumerator WaitTillDamagebleAgain(){
-		yield return new WaitForSeconds(((float)GameManager.instance.PIXELS_PER_SIDE/GameManager.instance.TRANSACTION_SPEED)*0.015f);
+		yield return new WaitForSeconds((GameManager.instance.PIXELS_PER_SIDE/GameManager.instance.TRANSACTION_SPEED)*0.015f);
 		canDamageNow = true;
 	} 
 

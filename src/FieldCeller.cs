@@ -129,7 +129,7 @@ public class FieldCeller : MonoBehaviour
                 {
                     objectInstance = Instantiate(Block,
                     new Vector2(i, k),
-                    Quaternion.identity) as GameObject;
+                    Quaternion.identity);
                     objectInstance.transform.SetParent(Borders);
                     objectInstance.name = "Border (" + i + ";" + k + ")";
                     //Добавляем Блоки в общий больш массив
@@ -138,7 +138,7 @@ public class FieldCeller : MonoBehaviour
 
                 objectInstance = Instantiate(Cell,
                     new Vector2(i, k),
-                    Quaternion.identity) as GameObject;
+                    Quaternion.identity);
                 objectInstance.transform.SetParent(CellsHolder);
                 objectInstance.name = "Cell (" + i + ";" + k + ")";
                 gameplayVars.cellsDict.Add(new Vector2(i, k), objectInstance);
@@ -165,7 +165,7 @@ public class FieldCeller : MonoBehaviour
         {
             objectInstance = Instantiate(spawningObject,
             item,
-            Quaternion.identity) as GameObject;
+            Quaternion.identity);
             objectInstance.transform.SetParent(parentGroup);
             objectInstance.name = name + " (" + item.x + ";" + item.y + ")";
             //если группа не задает собственный словарь, то добавляем в основной
@@ -200,7 +200,7 @@ public class FieldCeller : MonoBehaviour
 
             objectInstance = Instantiate(dict[randomKeyInGOList],
             item,
-            Quaternion.identity) as GameObject;
+            Quaternion.identity);
             objectInstance.transform.SetParent(parentGroup);
             objectInstance.name = name + " (" + item.x + ";" + item.y + ")";
             //если группа не задает собственный словарь, то добавляем в основной
@@ -242,7 +242,7 @@ public class FieldCeller : MonoBehaviour
     {
         objectInstance = Instantiate(Player,
             levelScript.playerPos,
-            Quaternion.identity) as GameObject;
+            Quaternion.identity);
         objectInstance.name = "Player";
         //добавляем игрока в общий большой словарь
         gameplayVars.allDict.Add(levelScript.playerPos, objectInstance);
@@ -255,7 +255,7 @@ public class FieldCeller : MonoBehaviour
     {
         objectInstance = Instantiate(Door,
             levelScript.doorPos,
-            Quaternion.identity) as GameObject;
+            Quaternion.identity);
         objectInstance.name = "Door";
         objectInstance.transform.SetParent(Doors);
         //добавляем дверь в общий большой словарь

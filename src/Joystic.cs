@@ -35,7 +35,7 @@ public class Joystic : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragH
 
     public void OnDrag(PointerEventData eventData)
     {
-        selectedTouchVector = Camera.main.ScreenToWorldPoint((Vector3)eventData.position);
+        selectedTouchVector = Camera.main.ScreenToWorldPoint(eventData.position);
         posChangeVector = selectedTouchVector - startPosition;
         posChangeVector = Vector2.ClampMagnitude(posChangeVector, radius);
         transform.position = startPosition + posChangeVector;

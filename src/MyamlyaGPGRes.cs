@@ -2,7 +2,7 @@ using GooglePlayGames;
 using System;
 using UnityEngine;
 
-public static class MyamlyaGPGRes : System.Object
+public static class MyamlyaGPGRes
 {
     public const string achievement_ultimate_brain = "YOUR_ACHIEVEMENT_ID_ULTIMATE_BRAIN";
     public const string achievement_that_was_difficult = "YOUR_ACHIEVEMENT_ID_THAT_WAS_DIFFICULT";

@@ -9,7 +9,7 @@ public class PlantedBomb : MonoBehaviour
 
     public static GameObject newPlantedBomb(GameObject atCell)
     {
-        GameObject bomb = Instantiate(FieldCeller.fieldInstance.PlantedEatableBomb, atCell.GetComponent<Cell>().pos, Quaternion.identity) as GameObject;
+        GameObject bomb = Instantiate(FieldCeller.fieldInstance.PlantedEatableBomb, atCell.GetComponent<Cell>().pos, Quaternion.identity);
 
         bomb.GetComponent<PlantedBomb>().baseObj = bomb.GetComponent<BaseObject>();
         bomb.GetComponent<PlantedBomb>().cell = atCell;
