@@ -141,7 +141,6 @@ public class EnemyMovement : Movement
         }
         int degreeValue = (int)degree / 90;
         degree = Mathf.Abs(degree);
-        float target = transform.rotation.z + degree;
 
         while (transform.rotation.z != degree)
         {

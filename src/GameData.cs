@@ -55,8 +55,7 @@ public class GameData {
 			bf.Binder = new GameDataBinder();
 			ms.Write(data, 0, data.Length);
 			ms.Seek(0, SeekOrigin.Begin);
-			GameData gs = (GameData)bf.Deserialize(ms);
-			return gs;
+			return (GameData)bf.Deserialize(ms);
 		}
 	}
 

@@ -66,9 +66,8 @@ public class GameManager : MonoBehaviour
     }
     // a method to create and return combined unique key-value pairs of lists of old and new Cell scripts
     public void CombinePcAndDcList(Cell oldPCClass, Cell newPCClass,out Dictionary<Vector2, GameObject> unitedDict){
-        Dictionary<Vector2, GameObject> oldPCDict = new Dictionary<Vector2, GameObject>();
+        Dictionary<Vector2, GameObject> oldPCDict;
         Dictionary<Vector2, GameObject> newPCDict = new Dictionary<Vector2, GameObject>();
-        unitedDict = new Dictionary<Vector2, GameObject>();
         oldPCClass.CheckingDropableObjects(out oldPCDict);
         if (newPCClass)
         {
@@ -79,8 +78,7 @@ public class GameManager : MonoBehaviour
     }
     //a method to check whether the drops was changed
     public void CheckDropsMovement(Cell oldPCClass, Cell newPCClass){
-        Dictionary<Vector2, GameObject> unitedDict = new
-        Dictionary<Vector2, GameObject>();
+        Dictionary<Vector2, GameObject> unitedDict;
         CombinePcAndDcList(oldPCClass, newPCClass, out unitedDict);
         // создаем список векторов по ключам объединенного словаря с объектами и сортируем его слева на право и снизу в верх
         List<Vector2> coordsList = unitedDict.Keys.ToList();

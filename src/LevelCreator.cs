@@ -117,9 +117,6 @@ public class LevelCreator : MonoBehaviour
 
     private Vector2 RoundedPosition(Vector2 v)
     {
-        float xRound = Mathf.Round(v.x);
-        float yRound = Mathf.Round(v.y);
-        Vector2 roundedVector = new Vector2(xRound, yRound);
-        return roundedVector;
+        return new Vector2(Mathf.Round(v.x), Mathf.Round(v.y));
     }
 }

@@ -9,8 +9,7 @@ public class PanelShower : MonoBehaviour
 
     public void ShowHide()
     {
-        bool showingLocal = !showing;
-        showing = showingLocal;
+        showing = !showing;
         if (showing)
         {
             butText.GetComponent<TextLocalizer>().eng = "Hide buffs";

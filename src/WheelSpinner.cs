@@ -58,9 +58,7 @@ public class WheelSpinner : MonoBehaviour
         Debug.Log(price);
         if(System.DateTime.Now>=PlayerData.instance.nextSpinDate)
         {
-            System.DateTime timetoDayAhead = System.DateTime.Now;
-            timetoDayAhead = timetoDayAhead.AddDays(1);
-            PlayerData.instance.nextSpinDate = timetoDayAhead;
+            PlayerData.instance.nextSpinDate = System.DateTime.Now.AddDays(1);
             PlayerData.instance.spinCost = 10;
             price = 0;
         }
