@@ -18,9 +18,9 @@ public class BuyController : MonoBehaviour
 
     public GameObject lackOfMoneyPanel;
 
-    public int respawnCost = 5;
-    public int tpCost = 15;
-    public int deleteCost = 10;
+    public int respawnCost = PlayerData.RESSURECTION_PRICE;
+    public int tpCost = PlayerData.TP_PRICE;
+    public int deleteCost = PlayerData.CELL_REMOVE_PRICE;
     public int skipCost = 30;
 
     private void Awake()

@@ -210,7 +210,7 @@ public class PlayerData : MonoBehaviour
         nextSpinDate = System.DateTime.Now;
         spinCost = 10;
         GMSpeed = 4;
-        mobileControlType = 2;//joystick
+        mobileControlType = (int)MobileControlType.Joystick;
         MusicVolume = 0.6f;
         SoundVolume = 0.7f;
         ressurectionBuffsAmount = 3;
