@@ -200,9 +200,9 @@ public class DropMovement : Movement
         ResetVars();
         isMoving = false;
         ResetMovementSides();
-        Cell pcdcCell;
-        baseObj.MakePCDC(out pcdcCell);
-        pcdcCell.RefreshForNeighbours();
+        Cell oldPCClass;
+        baseObj.MakePCDC(out oldPCClass);
+        oldPCClass.RefreshForNeighbours();
         baseObj.pCClass.RefreshForNeighbours();
         if (baseObj.parentCell.GetComponent<Cell>().reservedBy == gameObject)
         {
@@ -211,7 +211,7 @@ public class DropMovement : Movement
             reservedCell.reserved = false;
             reservedCell = null;
         }
-        StartCoroutine(Wait(pcdcCell, baseObj.pCClass));
+        StartCoroutine(Wait(oldPCClass, baseObj.pCClass));
         CheckForPlayerDamageAndBombLanding();
     }
 

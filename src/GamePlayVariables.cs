@@ -223,11 +223,11 @@ public class GamePlayVariables : MonoBehaviour
         }
 
         // Recalculate score
-        int proceedingScore = 0;
+        int previousBest = 0;
         if (PlayerData.instance.levelsScoreDict.ContainsKey(FieldCeller.fieldInstance.levelNumber))
         {
-            proceedingScore = PlayerData.instance.levelsScoreDict[FieldCeller.fieldInstance.levelNumber];
-            if (score > proceedingScore)
+            previousBest = PlayerData.instance.levelsScoreDict[FieldCeller.fieldInstance.levelNumber];
+            if (score > previousBest)
             {
                 PlayerData.instance.levelsScoreDict.Remove(FieldCeller.fieldInstance.levelNumber);
                 PlayerData.instance.levelsScoreDict.Add(FieldCeller.fieldInstance.levelNumber, score);
@@ -239,11 +239,11 @@ public class GamePlayVariables : MonoBehaviour
         }
 
         // Recalculate time passed
-        proceedingScore = 0;
+        previousBest = 0;
         if (PlayerData.instance.levelsTimeDict.ContainsKey(FieldCeller.fieldInstance.levelNumber))
         {
-            proceedingScore = PlayerData.instance.levelsTimeDict[FieldCeller.fieldInstance.levelNumber];
-            if (secondsPassed < proceedingScore)
+            previousBest = PlayerData.instance.levelsTimeDict[FieldCeller.fieldInstance.levelNumber];
+            if (secondsPassed < previousBest)
             {
                 PlayerData.instance.levelsTimeDict.Remove(FieldCeller.fieldInstance.levelNumber);
                 PlayerData.instance.levelsTimeDict.Add(FieldCeller.fieldInstance.levelNumber, secondsPassed);
@@ -255,11 +255,11 @@ public class GamePlayVariables : MonoBehaviour
         }
 
         // Recalculate amount of stars eaten
-        proceedingScore = 0;
+        previousBest = 0;
         if (PlayerData.instance.levelsStarsDict.ContainsKey(FieldCeller.fieldInstance.levelNumber))
         {
-            proceedingScore = PlayerData.instance.levelsStarsDict[FieldCeller.fieldInstance.levelNumber];
-            if (starsEatenAmount > proceedingScore)
+            previousBest = PlayerData.instance.levelsStarsDict[FieldCeller.fieldInstance.levelNumber];
+            if (starsEatenAmount > previousBest)
             {
                 PlayerData.instance.levelsStarsDict.Remove(FieldCeller.fieldInstance.levelNumber);
                 PlayerData.instance.levelsStarsDict.Add(FieldCeller.fieldInstance.levelNumber, starsEatenAmount);
@@ -271,11 +271,11 @@ public class GamePlayVariables : MonoBehaviour
         }
 
         // Recalculate amount of cheated cells
-        proceedingScore = 0;
+        previousBest = 0;
         if (PlayerData.instance.levelsCheatDict.ContainsKey(FieldCeller.fieldInstance.levelNumber))
         {
-            proceedingScore = PlayerData.instance.levelsCheatDict[FieldCeller.fieldInstance.levelNumber];
-            if (cheatingLevel < proceedingScore)
+            previousBest = PlayerData.instance.levelsCheatDict[FieldCeller.fieldInstance.levelNumber];
+            if (cheatingLevel < previousBest)
             {
                 PlayerData.instance.levelsCheatDict.Remove(FieldCeller.fieldInstance.levelNumber);
                 PlayerData.instance.levelsCheatDict.Add(FieldCeller.fieldInstance.levelNumber, cheatingLevel);
@@ -295,14 +295,14 @@ public class GamePlayVariables : MonoBehaviour
     /// </summary>
     void CalculateScore()
     {
-        int proceedingScore = averageSecondsToComplete - secondsPassed;
+        int secondsLeft = averageSecondsToComplete - secondsPassed;
 
-        if(proceedingScore<= 0)
+        if(secondsLeft<= 0)
         {
-            proceedingScore = 0;
+            secondsLeft = 0;
         }
 
-        score = proceedingScore * 10 + cloudsEatenAmount * 20 + (gemsEatenAmount - targetGemsAmount) * 100 + bombsEatenAmount * 200 + starsEatenAmount * 500 - turnsMade * 2;
+        score = secondsLeft * 10 + cloudsEatenAmount * 20 + (gemsEatenAmount - targetGemsAmount) * 100 + bombsEatenAmount * 200 + starsEatenAmount * 500 - turnsMade * 2;
     }
     /// <summary>
     /// These public methods are used for counting score and
